@@ -5,7 +5,6 @@ using Client.Base.Views;
 using Common;
 using Common.Utils;
 using Common.Export;
-using DataAccess;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;
 using Newtonsoft.Json;
@@ -326,7 +325,7 @@ namespace Client.Base.ViewModels
                     {
                         // The id travels in the query string with an empty body. Success is judged
                         // only by Status equal to "success".
-                        var rqt = DataRequestNew.Post<int?>($"/ClientManagementService/deleteById?id={client.Id}", null);
+                        var rqt = DataAccess.DataRequestNew.Post<int?>($"/ClientManagementService/deleteById?id={client.Id}", null);
                         if (rqt.Status == "success")
                         {
 
@@ -438,7 +437,7 @@ namespace Client.Base.ViewModels
                     var rqs = JsonConvert.SerializeObject(cc);
                     // The grid is not refreshed afterwards, so the status column shows old values
                     // until the next query.
-                    var result = DataRequestNew.Post<int?>("/ClientManagementService/update", rqs);
+                    var result = DataAccess.DataRequestNew.Post<int?>("/ClientManagementService/update", rqs);
                     if (result.Status == "success")
                     { 
                         Common.Utils.Toast.Show(Language.Get("Lang.SaveSuccess"));
@@ -512,7 +511,7 @@ namespace Client.Base.ViewModels
                 pro.DoWork += (object sender, DoWorkEventArgs e) =>
                 {
                     IsLoading = true;
-                    var result = DataRequestNew.Post<ObservableCollection<ClientModel>>("/ClientManagementService/query", json);
+                    var result = DataAccess.DataRequestNew.Post<ObservableCollection<ClientModel>>("/ClientManagementService/query", json);
                     if (result.Status == "success")
                         e.Result = result.Data;
                     else

@@ -1,7 +1,6 @@
 using Common;
 using Common.Utils;
 using Common.Views;
-using DataAccess;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;
 using Client.Base.Models;
@@ -218,7 +217,7 @@ namespace Client.Base.ViewModels
                         // any separator.
                         foreach (var item in databaseItem)
                         {
-                            var result = DataRequestNew.Post<string>(String.Format("/ClientManagementService/subscribe/delete?id={0}", item.Id), null, 300000);
+                            var result = DataAccess.DataRequestNew.Post<string>(String.Format("/ClientManagementService/subscribe/delete?id={0}", item.Id), null, 300000);
                             if (result.Status == "success")
                             {
                                 ClientMessageSubscribDataList.Remove(item);
@@ -271,7 +270,7 @@ namespace Client.Base.ViewModels
                     // DoWork runs on a worker thread, so IsLoading and any error MessageBox are
                     // raised from off the UI thread.
                     IsLoading = true;
-                    Common.Result<ObservableCollection<ClientSubscribeModel>> result = DataRequestNew.Post<ObservableCollection<ClientSubscribeModel>>("/ClientManagementService/subscribe/query", json, 300000);
+                    Common.Result<ObservableCollection<ClientSubscribeModel>> result = DataAccess.DataRequestNew.Post<ObservableCollection<ClientSubscribeModel>>("/ClientManagementService/subscribe/query", json, 300000);
                     if (result.Status == "success")
                         e.Result = result.Data;
                     else

@@ -1,6 +1,5 @@
 using Common;
 using Common.Utils;
-using DataAccess;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;
 using Client.Base.Models;
@@ -214,7 +213,7 @@ namespace Client.Base.ViewModels
                 };
                 string json = JsonConvert.SerializeObject(obj);
                 // Timeout is 300000 ms, which is five minutes.
-                Result<string> result = DataRequestNew.Post<string>("/ClientManagementService/subscribe/add", json, 300000);
+                Result<string> result = DataAccess.DataRequestNew.Post<string>("/ClientManagementService/subscribe/add", json, 300000);
 
                 if (result.Status == "success")
                 {

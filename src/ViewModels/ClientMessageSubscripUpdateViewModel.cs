@@ -1,7 +1,6 @@
 using Client.Base.Models;
 using Common;
 using Common.Utils;
-using DataAccess;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;
 using Newtonsoft.Json;
@@ -168,7 +167,7 @@ namespace Client.Base.ViewModels
             {
                 // Id is formatted straight into the query string; a null Id produces "id=" with an
                 // empty value.
-                Result<ClientSubscribeModel> result = DataRequestNew.Query<ClientSubscribeModel>(String.Format("/ClientManagementService/subscribe/getById?id={0}", Id), null, 300000);
+                Result<ClientSubscribeModel> result = DataAccess.DataRequestNew.Query<ClientSubscribeModel>(String.Format("/ClientManagementService/subscribe/getById?id={0}", Id), null, 300000);
                 if (result.Status == "success")
                 {
                     ClientSubscrp = result.Data;
@@ -300,7 +299,7 @@ namespace Client.Base.ViewModels
                 };
                 string json = JsonConvert.SerializeObject(obj);
                 // Timeout is 300000 ms, which is five minutes.
-                Result<string> result = DataRequestNew.Post<string>("/ClientManagementService/subscribe/update", json, 300000);
+                Result<string> result = DataAccess.DataRequestNew.Post<string>("/ClientManagementService/subscribe/update", json, 300000);
 
                 if (result.Status == "success")
                 {

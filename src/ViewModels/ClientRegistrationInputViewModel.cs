@@ -4,7 +4,6 @@ using Client.Base.Views;
 using Common;
 using Common.Export;
 using Common.Utils;
-using DataAccess;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;
 using Newtonsoft.Json;
@@ -102,7 +101,7 @@ namespace Client.Base.ViewModels
             };
 
             string json = JsonConvert.SerializeObject(data);
-            var r = DataRequestNew.Post<Int32?>("/ClientManagementService/update", json);
+            var r = DataAccess.DataRequestNew.Post<Int32?>("/ClientManagementService/update", json);
             if (r.Status == "success")
             {
                 Common.Utils.Toast.Show(Data.Language.Get("Lang.UpdateSuccess"));
@@ -170,7 +169,7 @@ namespace Client.Base.ViewModels
                 FollowupStatus = 2
             };
             string json = JsonConvert.SerializeObject(data);
-            var r = DataRequestNew.Post<Int32?>("/ClientManagementService/update", json);
+            var r = DataAccess.DataRequestNew.Post<Int32?>("/ClientManagementService/update", json);
             if (r.Status == "success")
             {
                 Common.Utils.Toast.Show(Data.Language.Get("Lang.UpdateSuccess"));

@@ -1,7 +1,6 @@
 using Common;
 using Common.Export;
 using Common.Utils;
-using DataAccess;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.Prism.Commands;
 using Client.Base.Views;
@@ -247,7 +246,7 @@ namespace Client.Base.ViewModels
                     FollowupStatus = 2
                 };
                 string json = JsonConvert.SerializeObject(Data);
-                var r = DataRequestNew.Post<Int32?>("/ClientManagementService/update", json);
+                var r = DataAccess.DataRequestNew.Post<Int32?>("/ClientManagementService/update", json);
                 if (r.Status == "success")
                 {
                     Common.Utils.Toast.Show(Language.Get("Lang.UpdateSuccess"));
@@ -304,7 +303,7 @@ namespace Client.Base.ViewModels
                     {
 
                         // The id goes in the query string, and the request has no body.
-                        Result<int?> r = DataRequestNew.Post<int?>(string.Format("/ClientManagementService/deleteById?id={0}", selected.Id));
+                        Result<int?> r = DataAccess.DataRequestNew.Post<int?>(string.Format("/ClientManagementService/deleteById?id={0}", selected.Id));
                         if (r.Status == "success")
                         {
                             Common.Utils.Toast.Show(Language.Get("Lang.DeleteSuccess"));
@@ -381,7 +380,7 @@ namespace Client.Base.ViewModels
                 // This is set from the worker thread. It relies on the binding system passing the
                 // property change back to the UI thread.
                 IsLoading = true;
-                Result<ObservableCollection<ClientModel>> r = DataRequestNew.Post<ObservableCollection<ClientModel>>("/ClientManagementService/query", json);
+                Result<ObservableCollection<ClientModel>> r = DataAccess.DataRequestNew.Post<ObservableCollection<ClientModel>>("/ClientManagementService/query", json);
                 // On failure e.Result stays null, so the completed handler also shows the
                 // empty-result toast after the error box.
                 if (r.Status == "success")
