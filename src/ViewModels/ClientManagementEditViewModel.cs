@@ -161,14 +161,14 @@ namespace Client.Base.ViewModels
                 sender_postcode = Converter.Convert<string>(ClientInfo.SenderPostcode),
                 sender_sms = Converter.Convert<string>(ClientInfo.SenderSms),
                 sender_phone = Converter.Convert<string>(ClientInfo.SenderPhone),
-                memo = Converter.Convert<string>(ClientInfo.Feature),
+                feature = Converter.Convert<string>(ClientInfo.Feature),
                 credit_status = Converter.Convert<int?>(ClientInfo.CreditStatus),
                 credit_limit = Converter.Convert<decimal?>(ClientInfo.CreditLimit),
                 payday = Converter.Convert<int?>(ClientInfo.Paydays),
                 autoPay = (AutoPay == true) ? 1 : 0,
                 invoice_print = (InvoicePrint == true) ? 1 : 0,
                 invoice_type = Converter.Convert<int?>(ClientInfo.InvoiceType),
-                invoice_title = Converter.Convert<int?>(ClientInfo.InvoiceTitle),
+                invoice_title = Converter.Convert<string>(ClientInfo.InvoiceTitle),
                 taxpayer_num = this.QuickClaims == true ? Language.Get("Lang.QuickClaims") : null,
                 taxpayer_name = Converter.Convert<string>(ClientInfo.TaxpayerName),
                 taxpayer_phone = Converter.Convert<string>(ClientInfo.TaxpayerPhone),
@@ -178,7 +178,7 @@ namespace Client.Base.ViewModels
                 ceo_name = Converter.Convert<string>(ClientInfo.CeoName),
                 bank_name = Converter.Convert<string>(ClientInfo.BankName),
                 bank_account = Converter.Convert<string>(ClientInfo.BankAccount),
-                memo2 = Converter.Convert<string>(ClientInfo.Memo),
+                memo = Converter.Convert<string>(ClientInfo.Memo),
                 status = Converter.Convert<int?>(ClientInfo.Status)
             };
             // Add and update go to different clients and endpoints: DataRequest "/client/add"

@@ -281,7 +281,17 @@ namespace Client.Base.ViewModels
         /// </summary>
         void MenuClick(string type)
         {
-            if ("Update".Equals(type))
+            if ("Add".Equals(type))
+            {
+                // No ClientId, so the edit window adds a new client.
+                ClientManagementEditWindow win = new ClientManagementEditWindow();
+                (win.DataContext as ClientManagementEditViewModel).ClientInfo = new ClientModel();
+                if (win.ShowDialog() == true)
+                {
+                    Refresh();
+                }
+            }
+            else if ("Update".Equals(type))
             {
                 // An empty or unloaded grid returns silently. A loaded grid with nothing checked
                 // shows a toast instead.
@@ -298,6 +308,7 @@ namespace Client.Base.ViewModels
                 ClientManagementEditWindow win = new ClientManagementEditWindow();
                 (win.DataContext as ClientManagementEditViewModel).ClientInfo = client;
                 (win.DataContext as ClientManagementEditViewModel).ClientId = client.Id;
+                (win.DataContext as ClientManagementEditViewModel).DataLoadedCommand.Execute(win);
                 var rw = win.ShowDialog();
                 // The list is reloaded from page 0 only when the dialog reports success. This also
                 // discards any extra pages loaded earlier.

@@ -188,6 +188,7 @@ namespace Client.Base.ViewModels
                 ClientMessageSubscripUpdateWindow window = new ClientMessageSubscripUpdateWindow();
                 (window.DataContext as ClientMessageSubscripUpdateViewModel).Id=Converter.Convert<int?>(v.Id);
                 (window.DataContext as ClientMessageSubscripUpdateViewModel).ClientName = Converter.Convert<string>(v.ClientName);
+                (window.DataContext as ClientMessageSubscripUpdateViewModel).QueryCommand.Execute();
                 var result = window.ShowDialog();
                 if (result == true)
                 {

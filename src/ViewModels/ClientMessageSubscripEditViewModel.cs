@@ -146,11 +146,11 @@ namespace Client.Base.ViewModels
         }
 
         /// <summary>
-        /// Bound to ClientCommand, but the body is empty, so clicking it does nothing.
+        /// Bound to ClientCommand: looks up the id of the client named in ClientName.
         /// </summary>
         private void SelectClient()
         {
-            
+            ClientId = DataProvider.QueryClientIdByName(ClientName);
         }
 
         private void Save(Window win)
