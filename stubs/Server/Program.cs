@@ -10,43 +10,22 @@ builder.Services.ConfigureHttpJsonOptions(options => options.SerializerOptions.P
 var app = builder.Build();
 var store = new Store(app.Configuration["Database"] ?? "client.db");
 
-app.MapPost("/client/add", async (HttpRequest request) =>
-{
-    var body = await Store.Body(request);
-    return Store.Reply(() => store.AddClient(body, request.Headers["Key"]));
-});
-app.MapPost("/sql/queryOne", async (HttpRequest request) =>
-{
-    var body = await Store.Body(request);
-    return Store.Reply(() => store.QueryOne(body));
-});
+void MapBody(string route, Func<Dictionary<string, JsonElement>, HttpRequest, object> work) =>
+    app.MapPost(route, async (HttpRequest request) =>
+    {
+        var body = await Store.Body(request);
+        return Store.Reply(() => work(body, request));
+    });
+
+MapBody("/client/add", (body, request) => store.AddClient(body, request.Headers["Key"]));
+MapBody("/sql/queryOne", (body, _) => store.QueryOne(body));
 const string service = "/ClientManagementService";
-app.MapPost(service + "/query", async (HttpRequest request) =>
-{
-    var body = await Store.Body(request);
-    return Store.Reply(() => store.QueryClients(body));
-});
-app.MapPost(service + "/update", async (HttpRequest request) =>
-{
-    var body = await Store.Body(request);
-    return Store.Reply(() => store.UpdateClient(body));
-});
+MapBody(service + "/query", (body, _) => store.QueryClients(body));
+MapBody(service + "/update", (body, _) => store.UpdateClient(body));
 app.MapPost(service + "/deleteById", (long? id) => Store.Reply(() => store.Delete("t_client", id)));
-app.MapPost(service + "/subscribe/add", async (HttpRequest request) =>
-{
-    var body = await Store.Body(request);
-    return Store.Reply(() => store.AddSubscription(body));
-});
-app.MapPost(service + "/subscribe/update", async (HttpRequest request) =>
-{
-    var body = await Store.Body(request);
-    return Store.Reply(() => store.UpdateSubscription(body));
-});
-app.MapPost(service + "/subscribe/query", async (HttpRequest request) =>
-{
-    var body = await Store.Body(request);
-    return Store.Reply(() => store.QuerySubscriptions(body));
-});
+MapBody(service + "/subscribe/add", (body, _) => store.AddSubscription(body));
+MapBody(service + "/subscribe/update", (body, _) => store.UpdateSubscription(body));
+MapBody(service + "/subscribe/query", (body, _) => store.QuerySubscriptions(body));
 app.MapGet(service + "/subscribe/getById", (long? id) => Store.Reply(() => store.GetSubscription(id)));
 app.MapPost(service + "/subscribe/delete", (long? id) => Store.Reply(() => store.Delete("t_client_subscribe", id)));
 
