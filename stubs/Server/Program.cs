@@ -56,18 +56,16 @@ class Store
         "FreezeDate", "PayAccount", "PaymentAccount"
     };
 
-    /// <summary>A payload key, folded by Key(), to its t_client column.</summary>
+    /// <summary>A payload key, folded by Key(), to its t_client column; the edit dialog sends payday and legal_person_id.</summary>
     private static readonly Dictionary<string, string> Columns = IntegerColumns.Concat(RealColumns).Concat(TextColumns)
-        .ToDictionary(Key, column => column);
+        .Select(column => (Key(column), column)).Append(("payday", "Paydays")).Append(("legalpersonid", "LegaoPersonId"))
+        .ToDictionary(pair => pair.Item1, pair => pair.Item2);
 
     private readonly string _connection;
 
     public Store(string file)
     {
         _connection = new SqliteConnectionStringBuilder { DataSource = file }.ToString();
-        Columns["payday"] = "Paydays";
-        Columns["legalpersonid"] = "LegaoPersonId";
-        Columns["mobliephone"] = "MobilePhone";
         var columns = IntegerColumns.Select(c => $"\"{c}\" integer")
             .Concat(RealColumns.Select(c => $"\"{c}\" real"))
             .Concat(TextColumns.Select(c => $"\"{c}\" text"));
