@@ -181,52 +181,62 @@ class Store
         return count == 0 ? throw new Refused($"客户 {id} 不存在") : count;
     }
 
-    /// <summary>The client list's and the review list's filters; a null or empty filter filters nothing.</summary>
-    public object QueryClients(Dictionary<string, JsonElement> body)
+    /// <summary>The where clause and arguments of a list query; a null or empty filter filters nothing.</summary>
+    private sealed class Filters(Dictionary<string, JsonElement> body)
     {
-        var where = new List<string>();
-        var args = new List<object>();
-        void Filter(string key, string condition, Func<object, object> arg = null)
+        public readonly List<string> Conditions = new();
+        public readonly List<object> Args = new();
+
+        /// <summary>Adds the condition with @v bound to the key's value.</summary>
+        public void Add(string key, string condition, Func<object, object> arg = null)
         {
             var value = Field(body, key);
             if (value == null || value as string == "") return;
-            args.Add(arg == null ? value : arg(value));
-            where.Add(condition.Replace("@v", "@p" + (args.Count - 1)));
+            Args.Add(arg == null ? value : arg(value));
+            Conditions.Add(condition.Replace("@v", "@p" + (Args.Count - 1)));
         }
+
+        public void Like(string key, string column) => Add(key, $"{column} like @v", v => $"%{v}%");
+
+        /// <summary>The where clause, then the order and the page of Offset and Limit.</summary>
+        public string Clause(string order)
+        {
+            Args.Add(Field(body, "limit") ?? 1000L);
+            Args.Add(Field(body, "offset") ?? 0L);
+            var where = Conditions.Count == 0 ? "" : "where " + string.Join(" and ", Conditions);
+            return $"{where} order by {order} limit @p{Args.Count - 2} offset @p{Args.Count - 1}";
+        }
+    }
+
+    /// <summary>The client list's and the review list's filters.</summary>
+    public object QueryClients(Dictionary<string, JsonElement> body)
+    {
+        var filters = new Filters(body);
         if (body.TryGetValue("clientids", out var ids) && ids.ValueKind == JsonValueKind.Array)
         {
             var list = ids.EnumerateArray().Select(Value).Where(v => v != null && v as string != "").ToList();
             if (list.Count > 0)
             {
-                where.Add($"Id in ({string.Join(", ", list.Select((v, i) => "@p" + (args.Count + i)))})");
-                args.AddRange(list);
+                filters.Conditions.Add($"Id in ({string.Join(", ", list.Select((v, i) => "@p" + (filters.Args.Count + i)))})");
+                filters.Args.AddRange(list);
             }
         }
         foreach (var (key, column) in new[] { ("name", "Name"), ("email", "Email"), ("mobilephone", "MobilePhone"),
                      ("mobliephone", "MobilePhone"), ("customerservice", "ServiceUserName"), ("managername", "ManagerName"),
                      ("settlername", "SettlerName") })
-            Filter(key, $"\"{column}\" like @v", v => $"%{v}%");
+            filters.Like(key, column);
         foreach (var (key, column) in new[] { ("status", "Status"), ("autopay", "AutoPay"), ("source", "Source") })
-            Filter(key, $"\"{column}\" = @v");
+            filters.Add(key, $"{column} = @v");
         foreach (var key in new[] { "startdate", "createdate" })
-            Filter(key, "substr(CreateDate, 1, 10) >= substr(@v, 1, 10)");
+            filters.Add(key, "substr(CreateDate, 1, 10) >= substr(@v, 1, 10)");
         foreach (var key in new[] { "enddate", "modifydate" })
-            Filter(key, "substr(CreateDate, 1, 10) <= substr(@v, 1, 10)");
-        Filter("businessrecord", "(coalesce(IsCooperation, 0) = 1) = (@v = 'true')");
+            filters.Add(key, "substr(CreateDate, 1, 10) <= substr(@v, 1, 10)");
+        filters.Add("businessrecord", "(coalesce(IsCooperation, 0) = 1) = (@v = 'true')");
         // A registration is a client not yet activated (FollowupStatus 2).
-        Filter("isactivity", "(coalesce(FollowupStatus, 0) = 2) = (@v = 1)");
-        var rows = Rows($"select * from t_client {Where(where)} order by Id {Page(body, args)}", args);
+        filters.Add("isactivity", "(coalesce(FollowupStatus, 0) = 2) = (@v = 1)");
+        var rows = Rows($"select * from t_client {filters.Clause("Id")}", filters.Args);
         foreach (var row in rows) row["AutoPays"] = row["AutoPay"];
         return rows;
-    }
-
-    private static string Where(List<string> conditions) => conditions.Count == 0 ? "" : "where " + string.Join(" and ", conditions);
-
-    private static string Page(Dictionary<string, JsonElement> body, List<object> args)
-    {
-        args.Add(Field(body, "limit") ?? 1000L);
-        args.Add(Field(body, "offset") ?? 0L);
-        return $"limit @p{args.Count - 2} offset @p{args.Count - 1}";
     }
 
     public object Delete(string table, long? id)
@@ -280,17 +290,10 @@ class Store
 
     public object QuerySubscriptions(Dictionary<string, JsonElement> body)
     {
-        var where = new List<string>();
-        var args = new List<object>();
-        foreach (var (key, column) in new[] { ("clientname", "c.Name"), ("managername", "c.ManagerName") })
-        {
-            if (Field(body, key) is string value && value != "")
-            {
-                args.Add($"%{value}%");
-                where.Add($"{column} like @p{args.Count - 1}");
-            }
-        }
-        return Rows($"{Subscriptions} {Where(where)} order by s.Id {Page(body, args)}", args);
+        var filters = new Filters(body);
+        filters.Like("clientname", "c.Name");
+        filters.Like("managername", "c.ManagerName");
+        return Rows($"{Subscriptions} {filters.Clause("s.Id")}", filters.Args);
     }
 
     /// <summary>The subscription with its numbers (NumberType 1 phones, 2 e-mails) and one item per type.</summary>
