@@ -83,9 +83,7 @@ namespace Client.Base
                         Runner = new PluginAPI.Runner() { Link = "pack://application:,,,/Client.Base;component/Views/ClientRegistrationReviewPage.xaml" }
                     });
                 }
-                // "R_Client" as a substring also matches R_ClientManage, R_ClientAuditing and
-                // R_ClientSubscrip, so any of those tags adds this entry.
-                if (item.Contains("W_ClientManage") || item.Contains("R_Client"))
+                if (item.Contains("W_ClientManage") || item.Contains("R_ClientManage"))
                 {
                     m1.Items.Add(new Menu()
                     {

@@ -342,8 +342,10 @@ namespace Client.Base.ViewModels
 
                             Common.Utils.Toast.Show(Language.Get("Lang.DeleteSuccess"));
                             // On success, the row is removed locally instead of requerying, so
-                            // TotalCount is not updated here.
+                            // TotalCount is not updated here. Offset moves back one so the next
+                            // page starts after the rows still shown.
                             ClientDataList.Remove(client);
+                            this.Offset--;
                         }
                         else
                         {
@@ -526,7 +528,11 @@ namespace Client.Base.ViewModels
                     if (result.Status == "success")
                         e.Result = result.Data;
                     else
+                    {
+                        // The page was not loaded, so the next query asks for it again.
+                        this.Offset -= Limit;
                         System.Windows.MessageBox.Show(result.Message + ",请重试", "提示");
+                    }
                 };
                 pro.RunWorkerCompleted += (object sender, RunWorkerCompletedEventArgs e) =>
                 {

@@ -208,20 +208,22 @@ namespace Client.Base.ViewModels
                 {
                     string info = string.Empty;
                     var databaseItem = ClientMessageSubscribDataList.Where(i => i.IsSelected).ToList();
-                    // Asks for confirmation before deleting; if the user cancels, info stays empty
-                    // and the code falls through to the success toast.
+                    // Asks for confirmation before deleting; if the user cancels, nothing is
+                    // deleted and no message is shown.
                     MessageBoxResult box = MessageBox.Show(Data.Language.Get("Lang.ConfirmDeleteSelected"), Data.Language.Get("Lang.Title.Alert"), MessageBoxButton.OKCancel, MessageBoxImage.Question);
                     if (box == MessageBoxResult.OK)
                     {
                         // Rows are deleted one request at a time. A row is removed from the list
-                        // only when its request succeeds, and failure messages are joined without
-                        // any separator.
+                        // only when its request succeeds, and Offset moves back one so the next
+                        // page starts after the rows still shown. Failure messages are joined
+                        // without any separator.
                         foreach (var item in databaseItem)
                         {
                             var result = DataAccess.DataRequestNew.Post<string>(String.Format("/ClientManagementService/subscribe/delete?id={0}", item.Id), null, 300000);
                             if (result.Status == "success")
                             {
                                 ClientMessageSubscribDataList.Remove(item);
+                                Offset--;
                             }
                             else
                             {
@@ -237,7 +239,7 @@ namespace Client.Base.ViewModels
                         tWin.Text = info;
                         tWin.ShowDialog();
                     }
-                    else
+                    else if (box == MessageBoxResult.OK)
                     {
                         Toast.Show(Data.Language.Get("Lang.DeleteSuccess"));
                     }
@@ -275,7 +277,11 @@ namespace Client.Base.ViewModels
                     if (result.Status == "success")
                         e.Result = result.Data;
                     else
+                    {
+                        // The page was not loaded, so the next query asks for it again.
+                        Offset -= Limit;
                         MessageBox.Show(result.Message + ",请重试", "提示");
+                    }
                 };
                 worker.RunWorkerCompleted += (sender, e) =>
                 {

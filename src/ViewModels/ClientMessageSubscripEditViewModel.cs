@@ -259,15 +259,14 @@ namespace Client.Base.ViewModels
             }
             if (!string.IsNullOrWhiteSpace(MobliePhone))
             {
-                // All "\n" characters are removed before splitting on "\r". This way "\r\n" and
-                // "\r" act as separators, but entries divided only by "\n" get merged into one
-                // line and then fail the pattern.
-                string[] addStr = Regex.Split(MobliePhone.Replace("\n", "").Trim(), "\r|\r\n", RegexOptions.IgnoreCase);
+                // Splits as Save does, on any line-break style, and skips blank lines, so each
+                // non-empty line is checked against the pattern.
+                string[] addStr = Regex.Split(MobliePhone, "\r|\r\n|\n", RegexOptions.IgnoreCase);
                 foreach (var item in addStr)
                 {
                     // Each invalid line adds its own label, so two bad numbers show the phone
                     // label twice.
-                    if (!Regex.IsMatch(item.Trim(), telReg))
+                    if (item.Trim() != "" && !Regex.IsMatch(item.Trim(), telReg))
                     {
                         result.Append(Data.Language.Get("Lang.ContactPhone"));
                         result.Append(" ");
@@ -277,10 +276,10 @@ namespace Client.Base.ViewModels
             }
             if (!string.IsNullOrWhiteSpace(Email))
             {
-                string[] addStr = Regex.Split(Email.Replace("\n", "").Trim(), "\r|\r\n", RegexOptions.IgnoreCase);
+                string[] addStr = Regex.Split(Email, "\r|\r\n|\n", RegexOptions.IgnoreCase);
                 foreach (var item in addStr)
                 {
-                    if (!Regex.IsMatch(item.Trim(), emailReg))
+                    if (item.Trim() != "" && !Regex.IsMatch(item.Trim(), emailReg))
                     {
                         result.Append(Data.Language.Get("Lang.Email"));
                         result.Append(" ");

@@ -210,6 +210,11 @@ namespace Client.Base.ViewModels
                     }
                     if(ClientSubscrp.ClientSubscribeItemList.Count > 0)
                     {
+                        // The three flags are cleared first, so only the codes in the loaded
+                        // subscription are set; an unknown code sets none.
+                        FbaPackageAbnormal = false;
+                        BillPublish = false;
+                        SkuAbnormal = false;
                         foreach (var item in ClientSubscrp.ClientSubscribeItemList)
                         {
                             // Contains, not equality, decides the match, and only the first
@@ -220,14 +225,6 @@ namespace Client.Base.ViewModels
                                 FbaPackageAbnormal = true;
                             else if (item.ItemValue.Contains("SKU_ABNORMAL"))
                                 SkuAbnormal = true;
-                            else
-                            {
-                                // An unknown code clears all three flags, including any set by
-                                // earlier items in the same loop.
-                                FbaPackageAbnormal = false;
-                                BillPublish = false;
-                                SkuAbnormal = false;
-                            }
                         }
                     }
                 }
@@ -341,13 +338,12 @@ namespace Client.Base.ViewModels
             }
             if (!string.IsNullOrWhiteSpace(MobliePhone))
             {
-                // All "\n" characters are removed before splitting on "\r". This way the "\r\n"
-                // endings written by ParsingPhoneOrEmail split cleanly, while a trailing separator
-                // is removed by the Trim.
-                string[] addStr = Regex.Split(MobliePhone.Replace("\n", "").Trim(), "\r|\r\n", RegexOptions.IgnoreCase);
+                // Splits as Save does, on any line-break style, and skips blank lines, so each
+                // non-empty line is checked against the pattern.
+                string[] addStr = Regex.Split(MobliePhone, "\r|\r\n|\n", RegexOptions.IgnoreCase);
                 foreach (var item in addStr)
                 {
-                    if (!Regex.IsMatch(item.Trim(), telReg))
+                    if (item.Trim() != "" && !Regex.IsMatch(item.Trim(), telReg))
                     {
                         result.Append(Data.Language.Get("Lang.ContactPhone"));
                         result.Append(" ");
@@ -357,10 +353,10 @@ namespace Client.Base.ViewModels
             }
             if (!string.IsNullOrWhiteSpace(Email))
             {
-                string[] addStr = Regex.Split(Email.Replace("\n", "").Trim(), "\r|\r\n", RegexOptions.IgnoreCase);
+                string[] addStr = Regex.Split(Email, "\r|\r\n|\n", RegexOptions.IgnoreCase);
                 foreach (var item in addStr)
                 {
-                    if (!Regex.IsMatch(item.Trim(), emailReg))
+                    if (item.Trim() != "" && !Regex.IsMatch(item.Trim(), emailReg))
                     {
                         result.Append(Data.Language.Get("Lang.Email"));
                         result.Append(" ");

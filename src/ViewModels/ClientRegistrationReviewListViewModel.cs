@@ -307,9 +307,11 @@ namespace Client.Base.ViewModels
                         if (r.Status == "success")
                         {
                             Common.Utils.Toast.Show(Language.Get("Lang.DeleteSuccess"));
-                            // On success the row is removed locally instead of reloading.
-                            // TotalCount is not updated here.
+                            // On success the row is removed locally instead of reloading, and
+                            // Offset moves back one so the next page starts after the rows still
+                            // shown. TotalCount is not updated here.
                             this.ClientRegistrationReviewDataList.Remove(selected);
+                            this.Offset--;
                         }
                         else
                         {
@@ -382,11 +384,15 @@ namespace Client.Base.ViewModels
                 IsLoading = true;
                 Result<ObservableCollection<ClientModel>> r = DataAccess.DataRequestNew.Post<ObservableCollection<ClientModel>>("/ClientManagementService/query", json);
                 // On failure e.Result stays null, so the completed handler also shows the
-                // empty-result toast after the error box.
+                // empty-result toast after the error box, and Offset goes back one page so the
+                // next query asks for the same page again.
                 if (r.Status == "success")
                     e.Result = r.Data;
                 else
+                {
+                    this.Offset = this.Offset - this.Limit;
                     System.Windows.MessageBox.Show(r.Message + ",请重试", "提示");
+                }
             };
             bw.RunWorkerCompleted += (sender, e) =>
             {
