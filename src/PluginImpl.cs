@@ -64,8 +64,8 @@ namespace Client.Base
 
             var menus = PluginAPI.Environment.Menus;
 
-            Menu m1 = new Menu();
-            m1.Name = Data.Language.Get("Lang.CustomerManagement");
+            Menu menu = new Menu();
+            menu.Name = Data.Language.Get("Lang.CustomerManagement");
 
             // 再根据权限分配Page页面
             string[] PermissionArray = Application.Current.Properties["Permission"].ToString().Split(',');
@@ -77,7 +77,7 @@ namespace Client.Base
                 // Contains is a substring test, so any tag that contains these names also matches.
                 if (item.Contains("W_ClientAuditing") || item.Contains("R_ClientAuditing"))
                 {
-                    m1.Items.Add(new Menu()
+                    menu.Items.Add(new Menu()
                     {
                         Name = Data.Language.Get("Lang.CustomerRegistrationReview"),
                         Runner = new PluginAPI.Runner() { Link = "pack://application:,,,/Client.Base;component/Views/ClientRegistrationReviewPage.xaml" }
@@ -85,7 +85,7 @@ namespace Client.Base
                 }
                 if (item.Contains("W_ClientManage") || item.Contains("R_ClientManage"))
                 {
-                    m1.Items.Add(new Menu()
+                    menu.Items.Add(new Menu()
                     {
                         Name = Data.Language.Get("Lang.CustomerDataManagement"),
                         Runner = new PluginAPI.Runner() { Link = "pack://application:,,,/Client.Base;component/Views/ClientManagementListPage.xaml" }
@@ -94,7 +94,7 @@ namespace Client.Base
                 // The page must stay reachable with either the read tag or the write tag.
                 if (item.Contains("W_ClientSubscrip") || item.Contains("R_ClientSubscrip"))
                 {
-                    m1.Items.Add(new Menu()
+                    menu.Items.Add(new Menu()
                     {
                         Name = Data.Language.Get("Lang.CustomerMessageSubscrip"),
                         Runner = new PluginAPI.Runner() { Link = "pack://application:,,,/Client.Base;component/Views/ClientMessageSubscripPage.xaml" }
@@ -103,7 +103,7 @@ namespace Client.Base
             }
 
             // 使用这个方法除去相同的项
-            menus.Add(DistinctMenu(m1));
+            menus.Add(DistinctMenu(menu));
         }
 
         /// <summary>

@@ -309,10 +309,9 @@ namespace Client.Base.ViewModels
                 (win.DataContext as ClientManagementEditViewModel).ClientInfo = client;
                 (win.DataContext as ClientManagementEditViewModel).ClientId = client.Id;
                 (win.DataContext as ClientManagementEditViewModel).DataLoadedCommand.Execute(win);
-                var rw = win.ShowDialog();
                 // The list is reloaded from page 0 only when the dialog reports success. This also
                 // discards any extra pages loaded earlier.
-                if (rw == true)
+                if (win.ShowDialog() == true)
                 {
                     Refresh();
                 }
@@ -331,13 +330,13 @@ namespace Client.Base.ViewModels
                     }
                     // Only the first selected row is deleted, even when several are checked.
                     ClientModel client = ClientDataList?.FirstOrDefault(i => i.IsSelected);
-                    MessageBoxResult rs = MessageBox.Show(Language.Get("Lang.Alert.ConfirmDeleteSelected", "Lang.CustomerData"), Language.Get("Lang.Title.Alert"), MessageBoxButton.OKCancel, MessageBoxImage.Question);
-                    if (rs == MessageBoxResult.OK)
+                    MessageBoxResult box = MessageBox.Show(Language.Get("Lang.Alert.ConfirmDeleteSelected", "Lang.CustomerData"), Language.Get("Lang.Title.Alert"), MessageBoxButton.OKCancel, MessageBoxImage.Question);
+                    if (box == MessageBoxResult.OK)
                     {
                         // The id travels in the query string with an empty body. Success is judged
                         // only by Status equal to "success".
-                        var rqt = DataAccess.DataRequestNew.Post<int?>($"/ClientManagementService/deleteById?id={client.Id}", null);
-                        if (rqt.Status == "success")
+                        var result = DataAccess.DataRequestNew.Post<int?>($"/ClientManagementService/deleteById?id={client.Id}", null);
+                        if (result.Status == "success")
                         {
 
                             Common.Utils.Toast.Show(Language.Get("Lang.DeleteSuccess"));
@@ -349,7 +348,7 @@ namespace Client.Base.ViewModels
                         }
                         else
                         {
-                            MessageBox.Show($"id: {client.Id}{Language.Get("Lang.DeleteFailed")} {rqt.Message}\r\n");
+                            MessageBox.Show($"id: {client.Id}{Language.Get("Lang.DeleteFailed")} {result.Message}\r\n");
                         }
                     }
                 }
@@ -431,26 +430,26 @@ namespace Client.Base.ViewModels
                 }
                 // Every selected row is sent as its own update request. A failure on one row does
                 // not stop the rest, and each row shows its own toast or message box.
-                var dataSouce = this.ClientDataList?.Where(i => i.IsSelected).ToList();
-                if (dataSouce.Count == 0)
+                var selected = this.ClientDataList?.Where(i => i.IsSelected).ToList();
+                if (selected.Count == 0)
                 {
                     System.Windows.MessageBox.Show(Language.Get("Lang.PleaseCheckTheData"));
                     return;
                 }
-                foreach(var item in dataSouce)
+                foreach(var item in selected)
                 {
                     // Only Id, Status and ModifyDate are posted. Status 2 is the value this action
                     // writes, and ModifyDate uses the local clock.
-                    var cc = new
+                    var data = new
                     {
                         Id = item.Id,
                         Status = 2,
                         ModifyDate = DateTime.Now
                     };
-                    var rqs = JsonConvert.SerializeObject(cc);
+                    var json = JsonConvert.SerializeObject(data);
                     // The grid is not refreshed afterwards, so the status column shows old values
                     // until the next query.
-                    var result = DataAccess.DataRequestNew.Post<int?>("/ClientManagementService/update", rqs);
+                    var result = DataAccess.DataRequestNew.Post<int?>("/ClientManagementService/update", json);
                     if (result.Status == "success")
                     { 
                         Common.Utils.Toast.Show(Language.Get("Lang.SaveSuccess"));
@@ -486,8 +485,8 @@ namespace Client.Base.ViewModels
                     // Each line of the ClientId box becomes one id after trimming, so staff can
                     // paste a column of ids. When the box is blank or whitespace, an empty list is
                     // sent.
-                    string[] orderIdList = Regex.Split(this.ClientId, @"\n|\r\n|\r", RegexOptions.IgnoreCase);
-                    foreach (string item in orderIdList)
+                    string[] lines = Regex.Split(this.ClientId, @"\n|\r\n|\r", RegexOptions.IgnoreCase);
+                    foreach (string item in lines)
                     {
                         list.Add(item.ToString().Trim());
                     }
@@ -498,7 +497,7 @@ namespace Client.Base.ViewModels
                 this.Offset += Limit;
                 // Every filter is sent as typed. Null strings and dates are serialized as JSON
                 // null, and the server decides how to treat them.
-                var pam = new
+                var param = new
                 {
                     ClientIds = list,
                     Name = ClientName,
@@ -517,11 +516,11 @@ namespace Client.Base.ViewModels
                     Offset = this.Offset,
                     Limit = this.Limit
                 };
-                var json = JsonConvert.SerializeObject(pam);
-                BackgroundWorker pro = new BackgroundWorker();
+                var json = JsonConvert.SerializeObject(param);
+                BackgroundWorker worker = new BackgroundWorker();
                 // Runs on a worker thread. The HTTP call happens here, and the list is handled
                 // only in RunWorkerCompleted.
-                pro.DoWork += (object sender, DoWorkEventArgs e) =>
+                worker.DoWork += (object sender, DoWorkEventArgs e) =>
                 {
                     IsLoading = true;
                     var result = DataAccess.DataRequestNew.Post<ObservableCollection<ClientModel>>("/ClientManagementService/query", json);
@@ -534,19 +533,19 @@ namespace Client.Base.ViewModels
                         System.Windows.MessageBox.Show(result.Message + ",请重试", "提示");
                     }
                 };
-                pro.RunWorkerCompleted += (object sender, RunWorkerCompletedEventArgs e) =>
+                worker.RunWorkerCompleted += (object sender, RunWorkerCompletedEventArgs e) =>
                 {
                     // e.Result stays null when the request fails, so a failure ends in the empty
                     // branch below and shows the "query empty" toast as well as the error.
-                    ObservableCollection<ClientModel> list1 = (ObservableCollection<ClientModel>)e.Result;
-                    if (list1 != null && list1.Count > 0)
+                    ObservableCollection<ClientModel> page = (ObservableCollection<ClientModel>)e.Result;
+                    if (page != null && page.Count > 0)
                     {
                         // When the grid is empty, the fetched page becomes the collection.
                         // Otherwise its rows are appended one by one, so the grid grows page by
                         // page.
                         if (this.ClientDataList == null || this.ClientDataList.Count == 0)
                         {
-                            foreach (var item in list1)
+                            foreach (var item in page)
                             {
                                 if (!string.IsNullOrEmpty(item.ManagerName))
                                 {
@@ -566,11 +565,11 @@ namespace Client.Base.ViewModels
                                     }
                                 }
                             }
-                            ClientDataList = list1;
+                            ClientDataList = page;
                         }
                         else
                         {
-                            foreach (var item in list1)
+                            foreach (var item in page)
                             {
                                 if (!string.IsNullOrEmpty(item.ManagerName))
                                 {
@@ -596,7 +595,7 @@ namespace Client.Base.ViewModels
                     TotalCount = this.ClientDataList?.Count();
                     IsLoading = false;
                 };
-                pro.RunWorkerAsync();
+                worker.RunWorkerAsync();
             }
             catch (Exception ex)
             {
@@ -633,11 +632,11 @@ namespace Client.Base.ViewModels
                 }
                 // The selected rows are put into a new collection instance, so views bound to
                 // ClientDataList rebind through the property change.
-                var ss = ClientDataList.Where(i => i.IsSelected).ToList();
+                var selected = ClientDataList.Where(i => i.IsSelected).ToList();
                 ObservableCollection<ClientModel> list = new ObservableCollection<ClientModel>();
-                foreach (var dd in ss)
+                foreach (var item in selected)
                 {
-                    list.Add(dd);
+                    list.Add(item);
                 }
                 this.ClientDataList = list;
                 TotalCount = ClientDataList.Count();
@@ -664,10 +663,10 @@ namespace Client.Base.ViewModels
                 }
                 // The selection is copied to a list first. Removing items from ClientDataList
                 // while enumerating it directly would throw.
-                var ss = ClientDataList.Where(i => i.IsSelected).ToList();
-                foreach (var dd in ss)
+                var selected = ClientDataList.Where(i => i.IsSelected).ToList();
+                foreach (var item in selected)
                 {
-                    ClientDataList.Remove(dd);
+                    ClientDataList.Remove(item);
                 }
                 TotalCount = ClientDataList.Count();
             }

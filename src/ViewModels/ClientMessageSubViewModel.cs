@@ -184,10 +184,10 @@ namespace Client.Base.ViewModels
                 }
 
                 // Only the first checked row is edited, even if several rows are checked.
-                var v = ClientMessageSubscribDataList?.FirstOrDefault(i => i.IsSelected);
+                var selected = ClientMessageSubscribDataList?.FirstOrDefault(i => i.IsSelected);
                 ClientMessageSubscripUpdateWindow window = new ClientMessageSubscripUpdateWindow();
-                (window.DataContext as ClientMessageSubscripUpdateViewModel).Id=Converter.Convert<int?>(v.Id);
-                (window.DataContext as ClientMessageSubscripUpdateViewModel).ClientName = Converter.Convert<string>(v.ClientName);
+                (window.DataContext as ClientMessageSubscripUpdateViewModel).Id=Converter.Convert<int?>(selected.Id);
+                (window.DataContext as ClientMessageSubscripUpdateViewModel).ClientName = Converter.Convert<string>(selected.ClientName);
                 (window.DataContext as ClientMessageSubscripUpdateViewModel).QueryCommand.Execute();
                 var result = window.ShowDialog();
                 if (result == true)
@@ -207,7 +207,7 @@ namespace Client.Base.ViewModels
                 try
                 {
                     string info = string.Empty;
-                    var databaseItem = ClientMessageSubscribDataList.Where(i => i.IsSelected).ToList();
+                    var selected = ClientMessageSubscribDataList.Where(i => i.IsSelected).ToList();
                     // Asks for confirmation before deleting; if the user cancels, nothing is
                     // deleted and no message is shown.
                     MessageBoxResult box = MessageBox.Show(Data.Language.Get("Lang.ConfirmDeleteSelected"), Data.Language.Get("Lang.Title.Alert"), MessageBoxButton.OKCancel, MessageBoxImage.Question);
@@ -217,7 +217,7 @@ namespace Client.Base.ViewModels
                         // only when its request succeeds, and Offset moves back one so the next
                         // page starts after the rows still shown. Failure messages are joined
                         // without any separator.
-                        foreach (var item in databaseItem)
+                        foreach (var item in selected)
                         {
                             var result = DataAccess.DataRequestNew.Post<string>(String.Format("/ClientManagementService/subscribe/delete?id={0}", item.Id), null, 300000);
                             if (result.Status == "success")

@@ -167,8 +167,8 @@ namespace Client.Base.ViewModels
                 {
                     // Splits on any line-break style and drops blank lines, so the list sent holds
                     // one trimmed entry per non-empty line.
-                    string[] sArray = Regex.Split(MobliePhone, "\r|\r\n|\n", RegexOptions.IgnoreCase);
-                    foreach (var item in sArray)
+                    string[] lines = Regex.Split(MobliePhone, "\r|\r\n|\n", RegexOptions.IgnoreCase);
+                    foreach (var item in lines)
                     {
                         if (item.ToString().Trim().Equals(""))
                         {
@@ -181,8 +181,8 @@ namespace Client.Base.ViewModels
                 List<string> email = new List<string>();
                 if (!string.IsNullOrWhiteSpace(Email))
                 {
-                    string[] sArray = Regex.Split(Email, "\r|\r\n|\n", RegexOptions.IgnoreCase);
-                    foreach (var item in sArray)
+                    string[] lines = Regex.Split(Email, "\r|\r\n|\n", RegexOptions.IgnoreCase);
+                    foreach (var item in lines)
                     {
                         if (item.ToString().Trim().Equals(""))
                         {
@@ -195,19 +195,19 @@ namespace Client.Base.ViewModels
 
                 // The order of the checks fixes the order of the codes in the payload; the service
                 // receives these exact strings.
-                List<string> item1 = new List<string>();
+                List<string> items = new List<string>();
                 if (BillPublish)
-                    item1.Add("BILL_PUBLISH");
+                    items.Add("BILL_PUBLISH");
                 if (FbaPackageAbnormal)
-                    item1.Add("FBA_PACKAGE_ABNORMAL");
+                    items.Add("FBA_PACKAGE_ABNORMAL");
                 if (SkuAbnormal)
-                    item1.Add("SKU_ABNORMAL");
+                    items.Add("SKU_ABNORMAL");
 
                 // New records are keyed by clientId; the update dialog sends id instead.
                 var obj = new
                 {
                     clientId = ClientId,
-                    item = item1,
+                    item = items,
                     phone = mobliePhone,
                     email = email,
                 };
@@ -261,8 +261,8 @@ namespace Client.Base.ViewModels
             {
                 // Splits as Save does, on any line-break style, and skips blank lines, so each
                 // non-empty line is checked against the pattern.
-                string[] addStr = Regex.Split(MobliePhone, "\r|\r\n|\n", RegexOptions.IgnoreCase);
-                foreach (var item in addStr)
+                string[] lines = Regex.Split(MobliePhone, "\r|\r\n|\n", RegexOptions.IgnoreCase);
+                foreach (var item in lines)
                 {
                     // Each invalid line adds its own label, so two bad numbers show the phone
                     // label twice.
@@ -276,8 +276,8 @@ namespace Client.Base.ViewModels
             }
             if (!string.IsNullOrWhiteSpace(Email))
             {
-                string[] addStr = Regex.Split(Email, "\r|\r\n|\n", RegexOptions.IgnoreCase);
-                foreach (var item in addStr)
+                string[] lines = Regex.Split(Email, "\r|\r\n|\n", RegexOptions.IgnoreCase);
+                foreach (var item in lines)
                 {
                     if (item.Trim() != "" && !Regex.IsMatch(item.Trim(), emailReg))
                     {

@@ -253,8 +253,8 @@ namespace Client.Base.ViewModels
                 {
                     // Splits on any line-break style and drops blank lines, so the list sent holds
                     // one trimmed entry per non-empty line.
-                    string[] sArray = Regex.Split(MobliePhone, "\r|\r\n|\n", RegexOptions.IgnoreCase);
-                    foreach (var item in sArray)
+                    string[] lines = Regex.Split(MobliePhone, "\r|\r\n|\n", RegexOptions.IgnoreCase);
+                    foreach (var item in lines)
                     {
                         if (item.ToString().Trim().Equals(""))
                         {
@@ -267,8 +267,8 @@ namespace Client.Base.ViewModels
                 List<string> email = new List<string>();
                 if (!string.IsNullOrWhiteSpace(Email))
                 {
-                    string[] sArray = Regex.Split(Email, "\r|\r\n|\n", RegexOptions.IgnoreCase);
-                    foreach (var item in sArray)
+                    string[] lines = Regex.Split(Email, "\r|\r\n|\n", RegexOptions.IgnoreCase);
+                    foreach (var item in lines)
                     {
                         if (item.ToString().Trim().Equals(""))
                         {
@@ -279,18 +279,18 @@ namespace Client.Base.ViewModels
                     }
                 }
 
-                List<string> item1 = new List<string>();
+                List<string> items = new List<string>();
                 if (BillPublish)
-                    item1.Add("BILL_PUBLISH");
+                    items.Add("BILL_PUBLISH");
                 if (FbaPackageAbnormal)
-                    item1.Add("FBA_PACKAGE_ABNORMAL");
+                    items.Add("FBA_PACKAGE_ABNORMAL");
                 if (SkuAbnormal)
-                    item1.Add("SKU_ABNORMAL");
+                    items.Add("SKU_ABNORMAL");
                 // Updates are keyed by the subscription id; clientId is not sent.
                 var obj = new
                 {
                     id = Id,
-                    item= item1,
+                    item= items,
                     phone = mobliePhone,
                     email = email,
                 };
@@ -340,8 +340,8 @@ namespace Client.Base.ViewModels
             {
                 // Splits as Save does, on any line-break style, and skips blank lines, so each
                 // non-empty line is checked against the pattern.
-                string[] addStr = Regex.Split(MobliePhone, "\r|\r\n|\n", RegexOptions.IgnoreCase);
-                foreach (var item in addStr)
+                string[] lines = Regex.Split(MobliePhone, "\r|\r\n|\n", RegexOptions.IgnoreCase);
+                foreach (var item in lines)
                 {
                     if (item.Trim() != "" && !Regex.IsMatch(item.Trim(), telReg))
                     {
@@ -353,8 +353,8 @@ namespace Client.Base.ViewModels
             }
             if (!string.IsNullOrWhiteSpace(Email))
             {
-                string[] addStr = Regex.Split(Email, "\r|\r\n|\n", RegexOptions.IgnoreCase);
-                foreach (var item in addStr)
+                string[] lines = Regex.Split(Email, "\r|\r\n|\n", RegexOptions.IgnoreCase);
+                foreach (var item in lines)
                 {
                     if (item.Trim() != "" && !Regex.IsMatch(item.Trim(), emailReg))
                     {

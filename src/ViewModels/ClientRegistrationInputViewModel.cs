@@ -62,8 +62,8 @@ namespace Client.Base.ViewModels
         public ClientRegistrationInputViewModel()
         {
             QueryCommand = new DelegateCommand(Query);
-            UpdateCommand = new DelegateCommand<System.Windows.Window>(update);
-            UpdateAndSaveCommand = new DelegateCommand<System.Windows.Window>(updateAndsave);
+            UpdateCommand = new DelegateCommand<System.Windows.Window>(Update);
+            UpdateAndSaveCommand = new DelegateCommand<System.Windows.Window>(UpdateAndSave);
             CloseCommand = new DelegateCommand<System.Windows.Window>(Close);
         }
 
@@ -75,7 +75,7 @@ namespace Client.Base.ViewModels
         /// Saves without the required-field checks and sends FollowupStatus 1. The backend call
         /// runs on the UI thread, so the dialog blocks until it answers.
         /// </summary>
-        public void update(System.Windows.Window win)
+        public void Update(System.Windows.Window win)
         {
             // Every field is resent, so empty fields in the dialog go to the backend as null or
             // empty values rather than being left out.
@@ -120,7 +120,7 @@ namespace Client.Base.ViewModels
         /// first requires Name, MobilePhone, Email and BusinessLicense, and stops at the first one
         /// that is missing.
         /// </summary>
-        public void updateAndsave(System.Windows.Window win)
+        public void UpdateAndSave(System.Windows.Window win)
         {
 
             // Empty and null count the same. A value made only of spaces still passes.
@@ -146,7 +146,7 @@ namespace Client.Base.ViewModels
                 return;
             }
 
-            // The payload is identical to the one in update except for FollowupStatus. Keep the
+            // The payload is identical to the one in Update except for FollowupStatus. Keep the
             // two field lists in step.
             var data = new
             {

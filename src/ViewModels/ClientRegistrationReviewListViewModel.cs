@@ -31,7 +31,7 @@ namespace Client.Base.ViewModels
 
         public DelegateCommand ExportCommand { get; private set; }
 
-        private ObservableCollection<ClientModel> _dataTable;
+        private ObservableCollection<ClientModel> _dataList;
 
         private ClientModel _row;
 
@@ -49,10 +49,10 @@ namespace Client.Base.ViewModels
 
         public ObservableCollection<ClientModel> ClientRegistrationReviewDataList
         {
-            get { return _dataTable; }
+            get { return _dataList; }
             set
             {
-                _dataTable = value;
+                _dataList = value;
                 this.RaisePropertyChanged("ClientRegistrationReviewDataList");
             }
         }
@@ -240,12 +240,12 @@ namespace Client.Base.ViewModels
 
                 // Only Id and FollowupStatus 2 are sent, so the other fields are left for the
                 // backend to handle.
-                var Data = new
+                var data = new
                 {
                     Id = selected.Id,
                     FollowupStatus = 2
                 };
-                string json = JsonConvert.SerializeObject(Data);
+                string json = JsonConvert.SerializeObject(data);
                 var r = DataAccess.DataRequestNew.Post<Int32?>("/ClientManagementService/update", json);
                 if (r.Status == "success")
                 {
