@@ -18,8 +18,7 @@ namespace Client.Base.Data
             // The dictionary is loaded by the first constructed instance and then reused.
             if (_resource == null)
             {
-                var uri = new ResourceDictionary { Source = new Uri("pack://application:,,,/Client.Base;component/Resource.xaml") };
-                _resource = uri;
+                _resource = new ResourceDictionary { Source = new Uri("pack://application:,,,/Client.Base;component/Resource.xaml") };
             }
         }
 

@@ -12,7 +12,7 @@ namespace Client.Base.DataSource
 			var list = new List<IntEntry> {
 				new() { Value = 0, Name = Data.Language.Get("Lang.Status.Default.0") },
 				new() { Value = 1, Name = Data.Language.Get("Lang.Status.Default.1") }
-			}.ToList();
+			};
 
 			// The "none" entry goes first and keeps the default Value, so it sits ahead of states
 			// 0 and 1.

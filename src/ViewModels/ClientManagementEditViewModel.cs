@@ -108,8 +108,8 @@ namespace Client.Base.ViewModels
             DataLoadedCommand = new DelegateCommand<Window>(DataLoading);
 
             // Only W_ClientDataSpecial unlocks the credit limit and settlement mode fields.
-            CreditLimitReadOnly = UserPermition.HasPermition("W_ClientDataSpecial") ? false : true;
-            SettlementModeEnable = UserPermition.HasPermition("W_ClientDataSpecial") ? true : false;
+            CreditLimitReadOnly = !UserPermition.HasPermition("W_ClientDataSpecial");
+            SettlementModeEnable = UserPermition.HasPermition("W_ClientDataSpecial");
         }
 
         /// <summary>
@@ -117,11 +117,11 @@ namespace Client.Base.ViewModels
         /// </summary>
         private void DataLoading(Window win)
         {
-            AutoPay = ClientInfo.AutoPays == 0 ? false : true;
+            AutoPay = ClientInfo.AutoPays != 0;
             // The quick-claims flag is stored as the localized "Lang.QuickClaims" text in
             // TaxpayerNum. A record saved under another UI language reads back as false.
-            QuickClaims = Language.Get("Lang.QuickClaims") == Converter.Convert<string>(ClientInfo.TaxpayerNum) ? true : false;
-            InvoicePrint = ClientInfo.InvoicePrint == 1 ? true : false;
+            QuickClaims = Language.Get("Lang.QuickClaims") == Converter.Convert<string>(ClientInfo.TaxpayerNum);
+            InvoicePrint = ClientInfo.InvoicePrint == 1;
         }
 
         /// <summary>

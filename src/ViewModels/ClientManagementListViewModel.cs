@@ -488,7 +488,7 @@ namespace Client.Base.ViewModels
                     string[] lines = Regex.Split(this.ClientId, @"\n|\r\n|\r", RegexOptions.IgnoreCase);
                     foreach (string item in lines)
                     {
-                        list.Add(item.ToString().Trim());
+                        list.Add(item.Trim());
                     }
                 }
                 // Paging advances before the request is built, so every call to Query fetches the

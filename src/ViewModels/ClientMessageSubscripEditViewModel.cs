@@ -170,12 +170,11 @@ namespace Client.Base.ViewModels
                     string[] lines = Regex.Split(MobliePhone, "\r|\r\n|\n", RegexOptions.IgnoreCase);
                     foreach (var item in lines)
                     {
-                        if (item.ToString().Trim().Equals(""))
+                        if (item.Trim().Equals(""))
                         {
                             continue;
                         }
-                        var value = item.ToString().Trim();
-                        mobliePhone.Add(value);
+                        mobliePhone.Add(item.Trim());
                     }
                 }
                 List<string> email = new List<string>();
@@ -184,12 +183,11 @@ namespace Client.Base.ViewModels
                     string[] lines = Regex.Split(Email, "\r|\r\n|\n", RegexOptions.IgnoreCase);
                     foreach (var item in lines)
                     {
-                        if (item.ToString().Trim().Equals(""))
+                        if (item.Trim().Equals(""))
                         {
                             continue;
                         }
-                        var value = item.ToString().Trim();
-                        email.Add(value);
+                        email.Add(item.Trim());
                     }
                 }
 

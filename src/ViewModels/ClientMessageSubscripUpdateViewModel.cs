@@ -256,12 +256,11 @@ namespace Client.Base.ViewModels
                     string[] lines = Regex.Split(MobliePhone, "\r|\r\n|\n", RegexOptions.IgnoreCase);
                     foreach (var item in lines)
                     {
-                        if (item.ToString().Trim().Equals(""))
+                        if (item.Trim().Equals(""))
                         {
                             continue;
                         }
-                        var value = item.ToString().Trim();
-                        mobliePhone.Add(value);
+                        mobliePhone.Add(item.Trim());
                     }
                 }
                 List<string> email = new List<string>();
@@ -270,12 +269,11 @@ namespace Client.Base.ViewModels
                     string[] lines = Regex.Split(Email, "\r|\r\n|\n", RegexOptions.IgnoreCase);
                     foreach (var item in lines)
                     {
-                        if (item.ToString().Trim().Equals(""))
+                        if (item.Trim().Equals(""))
                         {
                             continue;
                         }
-                        var value = item.ToString().Trim();
-                        email.Add(value);
+                        email.Add(item.Trim());
                     }
                 }
 
@@ -395,13 +393,9 @@ namespace Client.Base.ViewModels
             string Value = null;
             if (!string.IsNullOrEmpty(s))
             {
-                List<string> sList = new List<string>(s.Split(','));
-                if (sList.Count > 0)
+                foreach (var item in s.Split(','))
                 {
-                    foreach (var item in sList)
-                    {
-                        Value += item + "\r\n";
-                    }
+                    Value += item + "\r\n";
                 }
             }
             return Value;

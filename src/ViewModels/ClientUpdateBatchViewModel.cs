@@ -199,10 +199,10 @@ namespace Client.Base.ViewModels
                     var clientParam = new Dictionary<string, object>
                                 {
                                     {"id",id},
-                                    {"settlerName",Converter.Convert<string>(dr["SettlementPerson"])==null?null:Converter.Convert<string>(dr["SettlementPerson"])},
-                                    { "serviceUserName",Converter.Convert<string>(dr["CustomerService1"])==null?null:Converter.Convert<string>(dr["CustomerService1"])},
-                                    { "feature" ,Converter.Convert<string>(dr["Feature"])==null?null:Converter.Convert<string>(dr["Feature"])},
-                                    {"memo",Converter.Convert<string>(dr["ClientMemo"])==null?null:Converter.Convert<string>(dr["ClientMemo"])},
+                                    {"settlerName",Converter.Convert<string>(dr["SettlementPerson"])},
+                                    { "serviceUserName",Converter.Convert<string>(dr["CustomerService1"])},
+                                    { "feature" ,Converter.Convert<string>(dr["Feature"])},
+                                    {"memo",Converter.Convert<string>(dr["ClientMemo"])},
                                 };
                     var clientJson = JsonConvert.SerializeObject(clientParam);
                     Common.Result<string> result = DataAccess.DataRequestNew.Post<string>("/ClientManagementService/update", clientJson, 300000);
