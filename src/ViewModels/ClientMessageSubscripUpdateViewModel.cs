@@ -67,7 +67,7 @@ namespace Client.Base.ViewModels
             }
         }
 
-        public ClientSubscribeModel ClientSubscrp
+        public ClientSubscribeModel ClientSubscribe
         {
             get
             {
@@ -77,7 +77,7 @@ namespace Client.Base.ViewModels
             set
             {
                 _clientSubscribe = value;
-                RaisePropertyChanged("ClientSubscrp");
+                RaisePropertyChanged("ClientSubscribe");
             }
         }
         public string MobliePhone
@@ -170,14 +170,14 @@ namespace Client.Base.ViewModels
                 Result<ClientSubscribeModel> result = DataAccess.DataRequestNew.Query<ClientSubscribeModel>(String.Format("/ClientManagementService/subscribe/getById?id={0}", Id), null, 300000);
                 if (result.Status == "success")
                 {
-                    ClientSubscrp = result.Data;
+                    ClientSubscribe = result.Data;
                     // If the service returns null for either list, reading Count throws, and the
                     // catch shows that error message.
-                    if(ClientSubscrp.ClientSubscribeNumberList.Count > 0)
+                    if(ClientSubscribe.ClientSubscribeNumberList.Count > 0)
                     {
                         List<string> mobliePhone = new List<string>();
                         List<string> email = new List<string>();
-                        foreach (var item in ClientSubscrp.ClientSubscribeNumberList)
+                        foreach (var item in ClientSubscribe.ClientSubscribeNumberList)
                         {
                             if (item != null) {
                                 // NumberType 1 marks a phone; any other type is treated as an
@@ -208,14 +208,14 @@ namespace Client.Base.ViewModels
                         }
 
                     }
-                    if(ClientSubscrp.ClientSubscribeItemList.Count > 0)
+                    if(ClientSubscribe.ClientSubscribeItemList.Count > 0)
                     {
                         // The three flags are cleared first, so only the codes in the loaded
                         // subscription are set; an unknown code sets none.
                         FbaPackageAbnormal = false;
                         BillPublish = false;
                         SkuAbnormal = false;
-                        foreach (var item in ClientSubscrp.ClientSubscribeItemList)
+                        foreach (var item in ClientSubscribe.ClientSubscribeItemList)
                         {
                             // Contains, not equality, decides the match, and only the first
                             // matching code in this chain applies per item.
